@@ -10,6 +10,7 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using System.Management;
 using System.Diagnostics;
+using System.Configuration;
 
 namespace CH_BootLoader
 {
@@ -23,7 +24,7 @@ namespace CH_BootLoader
 
         // IP configuration tools
         int ipPollTimer = ipPollTimeConstant;                   // Used to delay the initial packet request for TEL configuration
-        string ipServer = "169.254.1.1";                        // default server static IP address  
+        string ipServer = ConfigurationManager.AppSettings["ipServer"];    // server static IP address, from App.config
         string ipHost = "";                                     // default local static IP address
 
         // Network interface configurations
@@ -420,7 +421,7 @@ namespace CH_BootLoader
                     // an unreachable unit is reported only after about a minute.
                     mTftp.Timeout = 60;
                     mTftp.RetransmitTimeout = 3;
-                    mTftp.TFTPServer = "169.254.1.1";
+                    mTftp.TFTPServer = ipServer;
                     mTftp.LocalFile = mFileName;                            //Binary file to upload with .BTL extension
 
                     _xferComplete = false;
