@@ -349,6 +349,7 @@ namespace CH_BootLoader
 
             else if (_Error != 0)
             {
+                int err = _Error;
                 // An error after the transfer has started is reported as a dropped connection,
                 // then falls through to the shared error handling below, so the user sees two
                 // dialogs.
@@ -359,9 +360,8 @@ namespace CH_BootLoader
                     pBar.Enabled = false;
                     pBar.Visible = false;
                     MessageBox.Show("Connection dropped to control head.");
-                    // InitializeContents clears _Error and the transfer flags before validateErr
-                    // runs, but the local read of _Error passed below is taken afterwards, so the
-                    // code shown there is 0.
+                    // InitializeContents clears _Error and the transfer flags; the code shown below
+                    // was read before it.
                     InitializeContents();
                     enableButtons();
                 }
@@ -375,8 +375,8 @@ namespace CH_BootLoader
                 pBar.Visible = false;
                 // The raw error code is shown as the status and then mapped to a message by
                 // validateErr.
-                lblStatus.Text = "Status : " + _Error;
-                validateErr(_Error);
+                lblStatus.Text = "Status : " + err;
+                validateErr(err);
                 enableButtons();
             }
         }
