@@ -1,0 +1,80 @@
+using System.IO;
+using Xunit;
+
+namespace CH_BootLoader.Tests
+{
+    public class FileSelectionTests
+    {
+        private static string MakeFile(string name, int length)
+        {
+            string path = Path.Combine(Folders.MakeEmpty(), name);
+            File.WriteAllBytes(path, new byte[length]);
+            return path;
+        }
+
+        private static void AssertSelected(FormDriver driver, string path)
+        {
+            Assert.Equal("File : image.btl", driver.Get("lblSelect").Text);
+            Assert.Equal("Size : 700 Bytes", driver.Get("lblFileSize").Text);
+            Assert.Equal(path, driver.Get("txtBrowse").Text);
+            Assert.True(driver.Get("btnProgram").Enabled);
+        }
+
+        [Fact]
+        public void BrowseSelectsABtlFile()
+        {
+            string path = MakeFile("image.btl", 700);
+            FormDriver.Run(driver =>
+            {
+                driver.FileToOpen = path;
+                driver.Click("btnSelect");
+                AssertSelected(driver, path);
+                Assert.Empty(driver.Boxes);
+            });
+        }
+
+        [Fact]
+        public void BrowseRefusesAnEmptyFile()
+        {
+            string path = MakeFile("empty.btl", 0);
+            FormDriver.Run(driver =>
+            {
+                driver.FileToOpen = path;
+                driver.Click("btnSelect");
+                Assert.Equal(new[] { "Your file selected in invalid" }, driver.Boxes);
+                Assert.False(driver.Get("btnProgram").Enabled);
+            });
+        }
+
+        [Fact]
+        public void BrowseClearsTheSelectionForAnotherExtension()
+        {
+            string btl = MakeFile("image.btl", 700);
+            string other = MakeFile("image.bin", 700);
+            FormDriver.Run(driver =>
+            {
+                driver.FileToOpen = btl;
+                driver.Click("btnSelect");
+                driver.FileToOpen = other;
+                driver.Click("btnSelect");
+                Assert.Equal("", driver.Get("lblSelect").Text);
+                Assert.Equal("", driver.Get("lblFileSize").Text);
+                Assert.Equal("", driver.Get("txtBrowse").Text);
+                Assert.False(driver.Get("btnProgram").Enabled);
+                Assert.Empty(driver.Boxes);
+            });
+        }
+
+        [Fact]
+        public void FileOpenSelectsABtlFile()
+        {
+            string path = MakeFile("image.btl", 700);
+            FormDriver.Run(driver =>
+            {
+                driver.FileToOpen = path;
+                driver.Click("openToolStripMenuItem");
+                AssertSelected(driver, path);
+            });
+        }
+    }
+}
