@@ -1,17 +1,9 @@
-using System.IO;
 using Xunit;
 
 namespace CH_BootLoader.Tests
 {
     public class FileSelectionTests
     {
-        private static string MakeFile(string name, int length)
-        {
-            string path = Path.Combine(Folders.MakeEmpty(), name);
-            File.WriteAllBytes(path, new byte[length]);
-            return path;
-        }
-
         private static void AssertSelected(FormDriver driver, string path)
         {
             Assert.Equal("File : image.btl", driver.Get("lblSelect").Text);
@@ -23,7 +15,7 @@ namespace CH_BootLoader.Tests
         [Fact]
         public void BrowseSelectsABtlFile()
         {
-            string path = MakeFile("image.btl", 700);
+            string path = Folders.MakeFile("image.btl", new byte[700]);
             FormDriver.Run(driver =>
             {
                 driver.FileToOpen = path;
@@ -36,7 +28,7 @@ namespace CH_BootLoader.Tests
         [Fact]
         public void BrowseRefusesAnEmptyFile()
         {
-            string path = MakeFile("empty.btl", 0);
+            string path = Folders.MakeFile("empty.btl", new byte[0]);
             FormDriver.Run(driver =>
             {
                 driver.FileToOpen = path;
@@ -49,8 +41,8 @@ namespace CH_BootLoader.Tests
         [Fact]
         public void BrowseClearsTheSelectionForAnotherExtension()
         {
-            string btl = MakeFile("image.btl", 700);
-            string other = MakeFile("image.bin", 700);
+            string btl = Folders.MakeFile("image.btl", new byte[700]);
+            string other = Folders.MakeFile("image.bin", new byte[700]);
             FormDriver.Run(driver =>
             {
                 driver.FileToOpen = btl;
@@ -68,7 +60,7 @@ namespace CH_BootLoader.Tests
         [Fact]
         public void FileOpenSelectsABtlFile()
         {
-            string path = MakeFile("image.btl", 700);
+            string path = Folders.MakeFile("image.btl", new byte[700]);
             FormDriver.Run(driver =>
             {
                 driver.FileToOpen = path;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -119,6 +120,26 @@ namespace CH_BootLoader.Tests
         private static IEnumerable<Control> AllControls(Control parent)
         {
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(AllControls(c)));
+        }
+    }
+
+    static class Folders
+    {
+        // Where the build put the program; the test assembly itself may run from a shadow copy.
+        public static readonly string Program = AppDomain.CurrentDomain.BaseDirectory;
+
+        public static string MakeEmpty()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        public static string MakeFile(string name, byte[] content)
+        {
+            string path = Path.Combine(MakeEmpty(), name);
+            File.WriteAllBytes(path, content);
+            return path;
         }
     }
 }

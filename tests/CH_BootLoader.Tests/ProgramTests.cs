@@ -14,22 +14,26 @@ namespace CH_BootLoader.Tests
     /// </summary>
     public class ProgramTests
     {
-        private static string MakeImage(byte[] content)
+        // Runs the test while tftpd-hpa serves the folder on 127.0.0.1.
+        private static void WithTftpServer(string folder, bool create, Action test)
         {
-            string path = Path.Combine(Folders.MakeEmpty(), "firmware.btl");
-            File.WriteAllBytes(path, content);
-            return path;
-        }
-
-        private static Process StartTftpServer(string folder, bool create)
-        {
-            return Process.Start(new ProcessStartInfo("/usr/sbin/in.tftpd",
+            using (Process server = Process.Start(new ProcessStartInfo("/usr/sbin/in.tftpd",
                 "--foreground --listen --address 127.0.0.1:69 --user root " + (create ? "--create " : "") + "--secure " + folder)
-            { UseShellExecute = false });
+            { UseShellExecute = false }))
+            {
+                try
+                {
+                    test();
+                }
+                finally
+                {
+                    server.Kill();
+                }
+            }
         }
 
         // Browses to the image, presses Program and waits for the given number of boxes.
-        private static void Program(FormDriver driver, string image, int boxes)
+        private static void BrowseAndProgram(FormDriver driver, string image, int boxes)
         {
             driver.FileToOpen = image;
             driver.Click("btnSelect");
@@ -43,55 +47,35 @@ namespace CH_BootLoader.Tests
         {
             byte[] content = new byte[512 * 6 + 100];
             new Random(1).NextBytes(content);
-            string image = MakeImage(content);
+            string image = Folders.MakeFile("firmware.btl", content);
             string served = Folders.MakeEmpty();
-            using (Process server = StartTftpServer(served, true))
+            WithTftpServer(served, true, () => FormDriver.Run(driver =>
             {
-                try
-                {
-                    FormDriver.Run(driver =>
-                    {
-                        Program(driver, image, 1);
-                        Assert.Equal("Cycle power to apply changes", driver.Boxes[0]);
-                        Assert.StartsWith("Programmed Complete: ", driver.StatusBesideBoxes[0]);
-                        Assert.Matches(@"^Time Span: \d+\.\d{3} Sec\.$", driver.Get("lblTimeSpan").Text);
-                    });
-                }
-                finally
-                {
-                    server.Kill();
-                }
-            }
+                BrowseAndProgram(driver, image, 1);
+                Assert.Equal("Cycle power to apply changes", driver.Boxes[0]);
+                Assert.StartsWith("Programmed Complete: ", driver.StatusBesideBoxes[0]);
+                Assert.Matches(@"^Time Span: \d+\.\d{3} Sec\.$", driver.Get("lblTimeSpan").Text);
+            }));
             Assert.Equal(content, File.ReadAllBytes(Path.Combine(served, "firmware.btl")));
         }
 
         [Fact]
         public void ProgramReportsARefusedRequest()
         {
-            string image = MakeImage(new byte[700]);
+            string image = Folders.MakeFile("firmware.btl", new byte[700]);
             // Without --create the server refuses to write a file it does not have.
-            using (Process server = StartTftpServer(Folders.MakeEmpty(), false))
+            WithTftpServer(Folders.MakeEmpty(), false, () => FormDriver.Run(driver =>
             {
-                try
-                {
-                    FormDriver.Run(driver =>
-                    {
-                        Program(driver, image, 1);
-                        Assert.Equal("Server Error", driver.Boxes[0]);
-                        Assert.Equal("Status : 124", driver.StatusBesideBoxes[0]);
-                    });
-                }
-                finally
-                {
-                    server.Kill();
-                }
-            }
+                BrowseAndProgram(driver, image, 1);
+                Assert.Equal("Server Error", driver.Boxes[0]);
+                Assert.Equal("Status : 124", driver.StatusBesideBoxes[0]);
+            }));
         }
 
         [Fact]
         public async Task ProgramReportsAnErrorAfterTheStart()
         {
-            string image = MakeImage(new byte[2000]);
+            string image = Folders.MakeFile("firmware.btl", new byte[2000]);
             Task server = Task.Run(() =>
             {
                 using (UdpClient listen = new UdpClient(new IPEndPoint(IPAddress.Loopback, 69)))
@@ -108,7 +92,7 @@ namespace CH_BootLoader.Tests
             });
             FormDriver.Run(driver =>
             {
-                Program(driver, image, 2);
+                BrowseAndProgram(driver, image, 2);
                 Assert.Equal(new[] { "Connection dropped to control head.", "Server Error" }, driver.Boxes);
                 Assert.Equal("Status : 124", driver.StatusBesideBoxes[1]);
             });

@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -39,19 +38,6 @@ namespace CH_BootLoader.Tests
                     program.Kill();
                 }
             }
-        }
-    }
-
-    static class Folders
-    {
-        // Where the build put the program; the test assembly itself may run from a shadow copy.
-        public static readonly string Program = AppDomain.CurrentDomain.BaseDirectory;
-
-        public static string MakeEmpty()
-        {
-            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(folder);
-            return folder;
         }
     }
 }
