@@ -34,10 +34,8 @@ namespace CH_BootLoader
 
         public override void WriteLine(string message)
         {
-            Write(message);
-            base.WriteLine(string.Empty);
+            Write(message + Environment.NewLine);
             lineStart = true;
-            Flush();
         }
     }
 }
