@@ -18,8 +18,7 @@ namespace CH_BootLoader.Tests
             string path = Folders.MakeFile("image.btl", new byte[700]);
             FormDriver.Run(driver =>
             {
-                driver.FileToOpen = path;
-                driver.Click("btnSelect");
+                driver.Choose("btnSelect", path);
                 AssertSelected(driver, path);
                 Assert.Empty(driver.Boxes);
             });
@@ -31,8 +30,7 @@ namespace CH_BootLoader.Tests
             string path = Folders.MakeFile("empty.btl", new byte[0]);
             FormDriver.Run(driver =>
             {
-                driver.FileToOpen = path;
-                driver.Click("btnSelect");
+                driver.Choose("btnSelect", path);
                 Assert.Equal(new[] { "Your file selected in invalid" }, driver.Boxes);
                 Assert.False(driver.Get("btnProgram").Enabled);
             });
@@ -45,10 +43,8 @@ namespace CH_BootLoader.Tests
             string other = Folders.MakeFile("image.bin", new byte[700]);
             FormDriver.Run(driver =>
             {
-                driver.FileToOpen = btl;
-                driver.Click("btnSelect");
-                driver.FileToOpen = other;
-                driver.Click("btnSelect");
+                driver.Choose("btnSelect", btl);
+                driver.Choose("btnSelect", other);
                 Assert.Equal("", driver.Get("lblSelect").Text);
                 Assert.Equal("", driver.Get("lblFileSize").Text);
                 Assert.Equal("", driver.Get("txtBrowse").Text);
@@ -63,8 +59,7 @@ namespace CH_BootLoader.Tests
             string path = Folders.MakeFile("image.btl", new byte[700]);
             FormDriver.Run(driver =>
             {
-                driver.FileToOpen = path;
-                driver.Click("openToolStripMenuItem");
+                driver.Choose("openToolStripMenuItem", path);
                 AssertSelected(driver, path);
             });
         }

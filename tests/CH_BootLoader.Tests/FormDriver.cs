@@ -17,16 +17,16 @@ namespace CH_BootLoader.Tests
     /// <summary>
     /// Drives a mainForm, made as Program.Main makes it, on a UI thread of its own. A timer
     /// answers the modal boxes it opens: a message box is recorded, with the status shown beside
-    /// it, and closed with OK; a file dialog gets FileToOpen in its "File name" box and Open.
+    /// it, and closed with OK; a file dialog gets the file that Choose names in its "File name" box and Open.
     /// </summary>
     sealed class FormDriver
     {
         public readonly mainForm Form = new mainForm();
         public readonly List<string> Boxes = new List<string>();
         public readonly List<string> StatusBesideBoxes = new List<string>();
-        public string FileToOpen;
 
         private readonly HashSet<Form> answered = new HashSet<Form>();
+        private string fileToOpen;
 
         public static void Run(Action<FormDriver> test)
         {
@@ -81,6 +81,13 @@ namespace CH_BootLoader.Tests
             }
         }
 
+        /// <summary>Clicks the button or menu item of that name, and chooses the file in the dialog it opens.</summary>
+        public void Choose(string name, string file)
+        {
+            fileToOpen = file;
+            Click(name);
+        }
+
         /// <summary>Runs the form's message loop until done holds, for at most the given seconds.</summary>
         public void WaitFor(Func<bool> done, int seconds)
         {
@@ -111,7 +118,7 @@ namespace CH_BootLoader.Tests
                 else
                 {
                     List<Control> controls = AllControls(box).ToList();
-                    controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = FileToOpen;
+                    controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = fileToOpen;
                     controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
                 }
             }

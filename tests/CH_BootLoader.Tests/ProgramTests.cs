@@ -35,8 +35,7 @@ namespace CH_BootLoader.Tests
         // Browses to the image, presses Program and waits for the given number of boxes.
         private static void BrowseAndProgram(FormDriver driver, string image, int boxes)
         {
-            driver.FileToOpen = image;
-            driver.Click("btnSelect");
+            driver.Choose("btnSelect", image);
             driver.Click("btnProgram");
             driver.WaitFor(() => driver.Boxes.Count == boxes && driver.Get("btnProgram").Enabled, 30);
             Assert.True(driver.Get("btnSelect").Enabled);
