@@ -426,6 +426,7 @@ namespace CH_BootLoader
 
                     _xferComplete = false;
                     _xferStart = false;
+                    _uploadPercent = 0;
                     // Handlers are attached before PutFile because the transfer events are raised
                     // while PutFile is still running.
                     mTftp.OnTransfer += new Tftp.OnTransferHandler(mTftp_OnTransfer);
