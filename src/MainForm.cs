@@ -406,7 +406,8 @@ namespace CH_BootLoader
         private void updateFlash()
         {
             // A new Tftp object is created for each attempt, so handlers added to an earlier one
-            // are not carried over.
+            // are not carried over; the earlier one is disposed first.
+            mTftp.Dispose();
             mTftp = new Tftp();
             
             try
