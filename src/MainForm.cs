@@ -262,7 +262,7 @@ namespace CH_BootLoader
                     FileInfo info = new FileInfo(open.FileName);
 
                     // Check file extension, returns if if fails...kind of messy
-                    if (String.Compare(info.Extension, mFileExtension, true) != 0)
+                    if (String.Compare(info.Extension, mFileExtension, StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         // A wrong extension leaves the form with cleared labels and the Program
                         // button disabled, and gives the user no message.
@@ -625,7 +625,7 @@ namespace CH_BootLoader
                     FileInfo info = new FileInfo(open.FileName);
 
                     // Check file extension, returns if if fails...kind of messy
-                    if (String.Compare(info.Extension, mFileExtension, true) != 0)
+                    if (String.Compare(info.Extension, mFileExtension, StringComparison.OrdinalIgnoreCase) != 0)
                     {
                         return;
                     }
